@@ -52,6 +52,7 @@ public class AgentController : MonoBehaviour
         {
             totalVolume = remainingVolume;
             SizeUp();
+            if (playerLevel == GameManager.instance.levelUpConfig.Count) return;
         }
         objectFillImage.fillAmount = totalVolume / GameManager.instance.levelUpConfig[playerLevel].mass;
     }

@@ -18,6 +18,7 @@ public class BuildManager : MonoBehaviour {
     public static Dictionary<string, string> serverCSVs;
     public int enlargement, sortTypeOrSeed, selectedPlatformIndex;
     public int botCount;
+    public string sectionServer = "http://203.0.113.10/colortrouble/sections/";
 
     void Start() {
         sortTypeOrSeed = -1;
@@ -165,7 +166,19 @@ public class BuildManager : MonoBehaviour {
             }
         }
         else {
-            string filePath = "http://203.0.113.10/colortrouble/sections/_" + csvNo + ".csv";
+            string filePath = sectionServer + "_" + csvNo + ".csv";
+            if (input == csvInputs[csvInputs.Count - 1]) {
+                InputField newCsvInput = Instantiate(csvInputs[0].gameObject, csvInputs[0].transform.parent).GetComponent<InputField>();
+                int no = csvInputs.Count;
+                newCsvInput.name = (no + 1).ToString();
+                csvInputs.Add(newCsvInput);
+                newCsvInput.GetComponent<RectTransform>().anchoredPosition = new Vector2(no / 2 * 295f + 95f, -70 - 120 * (no % 2));
+                newCsvInput.text = string.Empty;
+                newCsvInput.GetComponentsInChildren<InputField>()[1].text = string.Empty;
+                RectTransform parentRect = newCsvInput.transform.parent.GetComponent<RectTransform>();
+                parentRect.sizeDelta = new Vector2((no / 2 + 1) * 295, 250);
+                parentRect.anchoredPosition = new Vector2(parentRect.sizeDelta.x < 903 ? -903 : -parentRect.sizeDelta.x, parentRect.anchoredPosition.y);
+            }
 
             WWW csvWWW = new WWW(filePath);
             input.text = "...";
@@ -182,18 +195,6 @@ public class BuildManager : MonoBehaviour {
                 }
                 InputField repCountInput = input.GetComponentsInChildren<InputField>()[1];
                 if (string.IsNullOrEmpty(repCountInput.text)) repCountInput.text = "1";
-                if (input == csvInputs[csvInputs.Count - 1]) {
-                    InputField newCsvInput = Instantiate(csvInputs[0].gameObject, csvInputs[0].transform.parent).GetComponent<InputField>();
-                    int no = csvInputs.Count;
-                    newCsvInput.name = (no + 1).ToString();
-                    csvInputs.Add(newCsvInput);
-                    newCsvInput.GetComponent<RectTransform>().anchoredPosition = new Vector2(no / 2 * 295f + 95f, -70 - 120 * (no % 2));
-                    newCsvInput.text = string.Empty;
-                    newCsvInput.GetComponentsInChildren<InputField>()[1].text = string.Empty;
-                    RectTransform parentRect = newCsvInput.transform.parent.GetComponent<RectTransform>();
-                    parentRect.sizeDelta = new Vector2((no / 2 + 1) * 295, 250);
-                    parentRect.anchoredPosition = new Vector2(parentRect.sizeDelta.x < 903 ? -903 : -parentRect.sizeDelta.x, parentRect.anchoredPosition.y);
-                }
             }
         }
         ShowFirebaseText();

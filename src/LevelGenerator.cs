@@ -68,7 +68,6 @@ public class LevelGenerator : MonoBehaviour
         }
         platformConfig.SetPlatformStyle();
         GenerateAgents(botCount);
-        blocks.Clear();
     }
 
     /// <summary>

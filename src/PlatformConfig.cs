@@ -34,7 +34,7 @@ public class PlatformConfig : MonoBehaviour
     {
         blocks = new List<Packer.Block>();
         int n = csvList.Length;
-        bool sortAuto = sortTypeOrSeed < 4;
+        bool sortAuto = sortTypeOrSeed < 0;
         for (int i = 0; i < n; i++)
         {
             string csvName = csvList[i];
