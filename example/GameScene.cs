@@ -150,9 +150,11 @@ static partial class Scenes
         platform.transform.localScale = new Vector3(60, 0.2f, 60);
         platform.GetComponent<MeshRenderer>().material = floorMaterial;
 
-        var border = Make("Border", world, typeof(BoxCollider), typeof(BorderTrigger));
-        border.transform.localPosition = new Vector3(0, 4, 0);
-        border.transform.localScale = new Vector3(200, 16, 200);
+        // The border spans the platform, which scales it, from 4 below the floor to 12 above (its Y scale is the height).
+        var border = Make("Border", platform.transform, typeof(BoxCollider), typeof(BorderTrigger));
+        border.transform.localPosition = new Vector3(0, 20.5f, 0);
+        border.transform.localScale = new Vector3(1, 16, 1);
+        border.GetComponent<BoxCollider>().size = new Vector3(1, 5, 1);
         border.GetComponent<BoxCollider>().isTrigger = true;
 
         level.objectPrefabs = Enumerable.Repeat(obstacle, 14).Append(hole).ToArray();

@@ -63,6 +63,12 @@ public static class Program
     // A tap: pointer down and up on a CustomButton, a click on a Button.
     public static void Click(GameObject target)
     {
+        var graphic = target.GetComponent<Graphic>();
+        if (graphic != null && !graphic.enabled)
+        {
+            Console.WriteLine("! " + target.name + " is not shown");
+            return;
+        }
         var pointer = new PointerEventData(EventSystem.current);
         var custom = target.GetComponent<CustomButton>();
         if (custom != null)
@@ -99,6 +105,8 @@ public static class Program
         if (image != null) shown += " sprite=" + image.sprite?.name + " alpha=" + image.color.a.ToString("0.00") + " fill=" + image.fillAmount.ToString("0.00") + " enabled=" + image.enabled;
         var sprite = target.GetComponent<SpriteRenderer>();
         if (sprite != null) shown += " color=" + sprite.color;
+        var input = target.GetComponent<InputField>();
+        if (input != null) shown += " text=\"" + input.text + "\"";
         var selectable = target.GetComponent<Selectable>();
         if (selectable != null) shown += " interactable=" + selectable.interactable;
         var custom = target.GetComponent<CustomButton>();

@@ -177,10 +177,7 @@ namespace UnityEngine
     }
 
     // Rendering: not rebuilt; these only hold values.
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
 
     public class Texture : Object { }
 
@@ -233,10 +230,7 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class TextMesh : Component
-    {
-        public string text;
-    }
+    public class TextMesh : Component { public string text; }
 
     public class Camera : Behaviour
     {
@@ -247,10 +241,7 @@ namespace UnityEngine
     // GUI: no immediate-mode renderer; labels of the current OnGUI pass are recorded for the host.
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-    public class GUIStyleState
-    {
-        public Color textColor;
-    }
+    public class GUIStyleState { public Color textColor; }
 
     public class GUIStyle
     {
@@ -270,8 +261,5 @@ namespace UnityEngine
 namespace UnityEngine.Networking
 {
     // UnityWebRequest: only the URL escaping (form-url-encoding of UTF-8).
-    public class UnityWebRequest
-    {
-        public static string EscapeURL(string s) => System.Web.HttpUtility.UrlEncode(s);
-    }
+    public class UnityWebRequest { public static string EscapeURL(string s) => System.Web.HttpUtility.UrlEncode(s); }
 }
