@@ -129,7 +129,9 @@ namespace UnityEngine
         volatile bool done;
         string body = "";
 
-        public WWW(string url) { Task.Run(() => Get(url)); }
+        readonly Task request;
+
+        public WWW(string url) { request = Task.Run(() => Get(url)); }
 
         async Task Get(string url)
         {
@@ -146,7 +148,8 @@ namespace UnityEngine
         public bool isDone => done;
         public string text => done ? body : "";
         public string error { get; private set; }
-        public override bool keepWaiting => !done;
+        // While a request is pending, a frame lasts its real length.
+        public override bool keepWaiting => !request.Wait(TimeSpan.FromSeconds(PlayerLoop.frameLength)) || !done;
     }
 
     // Audio: no sound device; a source plays a clip for the clip's length in scaled game time.
