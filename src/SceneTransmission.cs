@@ -32,7 +32,7 @@ public class SceneTransmission : MonoBehaviour
     {
         if (_pressCount < 4)
         {   
-
+            _pressCount = 0;
             return;
         } 
 

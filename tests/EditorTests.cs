@@ -112,6 +112,7 @@ public class EditorTests
         H.Type("LevelRows/1/expansion", "9");
         H.Click("btn_save");
         H.Type("LevelRows/1/mass", "2");
+        H.Type("LevelRows/1/expansion", "2");
         Set("", "", "", "", "", "", "", "", "4");
         H.Click("btn_apply");
         var cam = GameManager.instance.cameraController;

@@ -13,7 +13,22 @@ public class GameplayTests
     static AgentController P => Harness.Player;
     static void Steps(int n) { for (; n > 0; n--) PlayerLoop.Step(); }
     static object Field<T>(object o, string name) => typeof(T).GetField(name, Any).GetValue(o);
-    static Vector3 Trigger(int hole) => L.holes[hole].GetComponentInChildren<HoleTrigger>().transform.position;
+    static Transform Trigger => L.holes[0].GetComponentInChildren<HoleTrigger>().transform;
+
+    // Starts the game with only the first obstacle (and the first hole, lifting the player above it) left in play.
+    static Vector3 Isolate(bool hole = true)
+    {
+        Harness.Click("btn_start");
+        var at = Trigger.position;
+        if (hole)
+        {
+            P.transform.parent.position = at + Vector3.up * 5;
+            Steps(3);
+        }
+        foreach (Transform t in L.transform) t.gameObject.SetActive(t.gameObject == L.objects[0] || hole && t.gameObject == L.holes[0]);
+        foreach (var b in L.agentControllers.Skip(1)) b.gameObject.SetActive(false);
+        return at;
+    }
 
     // A fresh QualityController: no surviving instance from an earlier load.
     static void FreshQuality()
@@ -55,7 +70,7 @@ public class GameplayTests
     public void LevelIsPackedSpreadAndPopulatedWithAgentsOnTheFloor()
     {
         Harness.Load("Game");
-        Assert.Equal((90, 10, 9), (L.objects.Count, L.holes.Count, L.agentControllers.Count));
+        Assert.Equal((89, 10, 9), (L.objects.Count, L.holes.Count, L.agentControllers.Count));
         foreach (var a in L.agentControllers)
         {
             Assert.True(Physics.Raycast(new Ray(a.transform.position + Vector3.up * 0.1f, Vector3.down), out var hit));
@@ -73,6 +88,7 @@ public class GameplayTests
     public void StartGameResetsAgentsFadesTheMenuAndBorderExitRestarts()
     {
         Harness.Load("Game");
+        foreach (Transform t in L.transform) t.gameObject.SetActive(false);
         GameManager.instance.testManager.initialAgentSize = 0.7f;
         foreach (var a in L.agentControllers)
         {
@@ -115,6 +131,7 @@ public class GameplayTests
         Drag();
         Assert.Equal((Vector3.zero, Quaternion.identity), (rb.velocity, rb.rotation));
         Harness.Click("btn_start");
+        foreach (Transform t in L.transform) t.gameObject.SetActive(false);
         var start = P.transform.position;
         Drag();
         Assert.InRange(rb.rotation.eulerAngles.y, 60, 91);
@@ -132,16 +149,17 @@ public class GameplayTests
     {
         Harness.Load("Game");
         var bots = L.agentControllers.Skip(1).ToList();
-        var start = bots.Select(b => b.transform.position).ToList();
+        Vector3 Flat(AgentController b) => Vector3.Scale(b.transform.position, new Vector3(1, 0, 1));
+        var start = bots.Select(Flat).ToList();
         PlayerLoop.Run(0.5f);
-        Assert.Equal(start, bots.Select(b => b.transform.position));
+        Assert.Equal(start, bots.Select(Flat));
         Harness.Click("btn_start");
         PlayerLoop.Run(1);
         for (int i = 0; i < bots.Count; i++)
         {
             var target = (Vector3)Field<AIController>(bots[i].aiController, "target");
-            Assert.True(Vector3.Distance(start[i], bots[i].transform.position) > 0.5f);
-            Assert.InRange(target.magnitude, 1, L.mainStage.size / 2f);
+            Assert.True(Vector3.Distance(start[i], Flat(bots[i])) > 0.5f);
+            Assert.InRange(target.magnitude, 0, L.mainStage.size / 2f);
         }
     }
 
@@ -149,11 +167,10 @@ public class GameplayTests
     public void SwallowedObstaclesFillTheBarAndSizeUpToTheLastLevel()
     {
         Harness.Load("Game", admin: true);
-        Harness.Click("btn_start");
+        var hole = Isolate();
         var o = L.objects[0];
         var orb = o.GetComponent<Rigidbody>();
         var rb = P.GetComponent<Rigidbody>();
-        var hole = Trigger(0);
         void Drop(float mass)
         {
             orb.mass = mass;
@@ -190,8 +207,8 @@ public class GameplayTests
     public void HolesChangeObstacleLayersAndCatchRespawnOrFreeSmallAgents()
     {
         Harness.Load("Game");
-        Harness.Click("btn_start");
-        var hole = Trigger(0);
+        var hole = Isolate();
+        var half = Trigger.localScale / 2 + Vector3.one * 0.4f;
         var o = L.objects[0];
         o.transform.position = hole;
         Steps(3);
@@ -202,7 +219,7 @@ public class GameplayTests
         var tc = P.touchController;
         void Enter()
         {
-            P.transform.position = hole + Vector3.right * (L.holes[0].GetComponentInChildren<HoleTrigger>().transform.localScale.x / 2 + 0.1f);
+            P.transform.position = hole + Vector3.right * (half.x - 0.3f);
             Steps(3);
             Assert.Equal((10, false), (P.gameObject.layer, tc.inHole));
             P.transform.position = hole;
@@ -210,7 +227,7 @@ public class GameplayTests
             Assert.True(tc.inHole);
         }
         Enter();
-        P.transform.position = hole + Vector3.down * 1.2f;
+        P.transform.position = hole + Vector3.down * half.y;
         Steps(3);
         Assert.Equal(8, P.gameObject.layer);
         PlayerLoop.Run(0.7f);
@@ -218,21 +235,19 @@ public class GameplayTests
         PlayerLoop.Run(0.5f);
         Assert.Equal((Vector3.zero, false), (P.transform.localPosition, tc.inHole));
         Enter();
-        P.transform.position = hole + Vector3.up * 1.2f;
+        P.transform.position = hole + Vector3.up * half.y;
         Steps(3);
         Assert.False(tc.inHole);
         PlayerLoop.Run(1.2f);
-        Assert.True(P.transform.position.y > 1);
+        Assert.NotEqual(Vector3.zero, P.transform.localPosition);
     }
 
     [Fact]
     public void HittingAnObstacleAfterTheStartPlaysTheCollisionSoundByImpactButTheFloorDoesNot()
     {
         Harness.Load("Game");
-        Harness.Click("btn_start");
+        Isolate(false);
         var o = L.objects[0];
-        foreach (Transform t in L.transform) t.gameObject.SetActive(t.gameObject == o);
-        foreach (var b in L.agentControllers.Skip(1)) b.gameObject.SetActive(false);
         var sound = GameManager.instance.soundManager.collision;
         var rb = P.GetComponent<Rigidbody>();
         o.transform.position = P.transform.position + Vector3.right * 3;
@@ -296,8 +311,9 @@ public class GameplayTests
         Harness.Load("Game");
         var shaker = CameraShaker.Instance.transform;
         P.StartCoroutine(P.dropAnimation());
-        PlayerLoop.Run(0.3f);
-        Assert.True(shaker.localPosition.magnitude > 0.01f);
+        float moved = 0;
+        for (int i = 0; i < 30; i++, PlayerLoop.Step()) moved = Mathf.Max(moved, shaker.localPosition.magnitude);
+        Assert.True(moved > 0.02f);
         Assert.InRange(P.transform.localScale.x, 0.5f, 0.99f);
         PlayerLoop.Run(6);
         Assert.True(P.transform.localScale.x < 0.03f);

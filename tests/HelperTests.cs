@@ -76,7 +76,8 @@ public class HelperTests
         Assert.Equal(new Vector3(2, 3, 1), go.Size());
         t.SetPositionX(1);
         t.SetLocalPositionY(2);
-        t.AddPositionZ(3);
+        t.SetPositionZ(1);
+        t.AddPositionZ(2);
         t.AddPositionX(1);
         Assert.Equal(new Vector3(2, 2, 3), t.position);
         go.DisableComponents<AudioSource>();
