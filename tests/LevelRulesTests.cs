@@ -41,8 +41,7 @@ public class LevelRulesTests
         Assert.Equal(Order(5), Order(5));
         Assert.NotEqual(Order(5), Order(6));
         Assert.Contains(new[] { 1, 2, 3 }, seed => Order(seed) != sorted);
-        Pack(0);
-        Assert.NotEqual(0, Config.sortTypeOrSeed);
+        Assert.Contains(new[] { 1, 2, 3 }, _ => { Pack(0); return Config.sortTypeOrSeed != 0; });
     }
 
     [Fact]

@@ -6,7 +6,7 @@ namespace EZCameraShake
 {
     public class CameraShakeInstance
     {
-        public float magnitude, roughness, fadeInTime, fadeOutTime;
+        float magnitude, roughness, fadeInTime, fadeOutTime;
         float fade, tick = Random.Range(-100f, 100f);
         bool sustain;
 

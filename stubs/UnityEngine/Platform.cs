@@ -84,20 +84,16 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        // Each value is stored with a type mark (i:, f:, s:); a Get of another type gives the default, as in Unity.
+        // Each value is stored with a type mark (i:, s:); a Get of another type gives the default, as in Unity.
         static string Get(string key, char type) => Prefs.TryGetValue(key, out string v) && v[0] == type ? v.Substring(2) : null;
         static void Set(string key, char type, string value) { Prefs[key] = type + ":" + value; Save(); }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string v ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f') is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static void SetString(string key, string value) => Set(key, 's', value);
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
         public static void DeleteAll() { Prefs.Clear(); Save(); }
-        public static void Save() => File.WriteAllLines(FilePath, Prefs.Select(p => Escape(p.Key) + "=" + Escape(p.Value)));
+        static void Save() => File.WriteAllLines(FilePath, Prefs.Select(p => Escape(p.Key) + "=" + Escape(p.Value)));
     }
 
     public class TextAsset : Object
@@ -139,15 +135,12 @@ namespace UnityEngine
             {
                 using HttpResponseMessage r = await client.GetAsync(url);
                 if (r.IsSuccessStatusCode) body = await r.Content.ReadAsStringAsync();
-                else error = (int)r.StatusCode + " " + r.ReasonPhrase;
             }
-            catch (Exception e) { error = e.Message; }
+            catch { }
             done = true;
         }
 
-        public bool isDone => done;
         public string text => done ? body : "";
-        public string error { get; private set; }
         // While a request is pending, a frame lasts its real length.
         public override bool keepWaiting => !request.Wait(TimeSpan.FromSeconds(PlayerLoop.frameLength)) || !done;
     }
@@ -166,7 +159,7 @@ namespace UnityEngine
         public float volume = 1;
         public bool mute;
         public AudioClip clip;
-        internal AudioClip playedClip;
+        AudioClip playedClip;
         float startTime;
 
         public void Play()
@@ -186,52 +179,35 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public int width { get; }
-        public int height { get; }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
     public class Material : Object
     {
-        public Shader shader;
         public Color color = Color.white;
         public Texture mainTexture;
         public int renderQueue = -1;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
     }
 
     public class Mesh : Object { }
 
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
-    }
+    public class MeshFilter : Component { public Mesh mesh; }
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
-        public Material sharedMaterial;
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
+        public Material material;
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite;
-        public Color color = Color.white;
-    }
+    public class SpriteRenderer : Renderer { public Color color = Color.white; }
 
     public class TextMesh : Component { public string text; }
 
@@ -242,7 +218,7 @@ namespace UnityEngine
     }
 
     // GUI: no immediate-mode renderer; labels of the current OnGUI pass are recorded for the host.
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 
     public class GUIStyleState { public Color textColor; }
 

@@ -9,9 +9,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public abstract class UnityEventBase
     {
         class PersistentCall
@@ -23,7 +20,6 @@ namespace UnityEngine.Events
         }
 
         readonly List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        protected readonly List<Delegate> listeners = new List<Delegate>();
 
         public void AddPersistentListener(Object target, string methodName)
         {
@@ -33,11 +29,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName, object argument)
         {
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
         }
 
         internal UnityEventBase Clone(Func<Object, Object> remap)
@@ -52,21 +43,17 @@ namespace UnityEngine.Events
         protected void Run(object[] args)
         {
             foreach (var call in persistentCalls.ToArray())
-                if (call.target != null)
-                    Guard(() => Call(call, args));
-            foreach (var listener in listeners.ToArray())
-                Guard(() => listener.DynamicInvoke(args));
-        }
-
-        static void Guard(Action action)
-        {
-            try
             {
-                action();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+                if (call.target == null)
+                    continue;
+                try
+                {
+                    Call(call, args);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+                }
             }
         }
 
@@ -101,16 +88,6 @@ namespace UnityEngine.Events
 
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             Run(new object[0]);
@@ -119,16 +96,6 @@ namespace UnityEngine.Events
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             Run(new object[] { arg0 });
@@ -143,20 +110,14 @@ namespace UnityEngine.EventSystems
         public static EventSystem current;
     }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
     }
 
     public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -182,11 +143,10 @@ namespace UnityEngine.UI
     public class Selectable : Behaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get => targetGraphic != null ? targetGraphic as Image : GetComponent<Image>(); set => targetGraphic = value; }
+        public Image image => GetComponent<Image>();
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
 
@@ -215,7 +175,7 @@ namespace UnityEngine.UI
             set
             {
                 value = value ?? "";
-                if ((m_Text ?? "") == value)
+                if (m_Text == value)
                     return;
                 m_Text = value;
                 onValueChanged.Invoke(value);
