@@ -46,10 +46,7 @@ public static class Program
                 Click(Find(words[1]));
                 break;
             case "type":
-                var input = Find(words[1]).GetComponent<InputField>();
-                if (!input.interactable) break;
-                input.text = words.Length > 2 ? words[2] : "";
-                input.onEndEdit.Invoke(input.text);
+                Type(Find(words[1]), words.Length > 2 ? words[2] : "");
                 break;
             case "show":
                 Console.WriteLine(Show(Find(words[1])));
@@ -77,6 +74,15 @@ public static class Program
             custom.OnPointerUp(pointer);
         }
         else target.GetComponent<Button>().OnPointerClick(pointer);
+    }
+
+    // Typing into an input field, then ending the edit.
+    public static void Type(GameObject target, string text)
+    {
+        var input = target.GetComponent<InputField>();
+        if (!input.interactable) return;
+        input.text = text;
+        input.onEndEdit.Invoke(input.text);
     }
 
     // An object by name or path, active ones first, then inactive ones by name.

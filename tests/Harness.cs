@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -31,12 +30,7 @@ public static class Harness
     public static T Find<T>(string name) => Program.Find(name).GetComponent<T>();
     public static void Click(string name) => Program.Click(Program.Find(name));
 
-    public static void Type(string name, string text)
-    {
-        var input = Find<InputField>(name);
-        input.text = text;
-        input.onEndEdit.Invoke(text);
-    }
+    public static void Type(string name, string text) => Program.Type(Program.Find(name), text);
 
     // What the code writes (Debug.Log, OpenURL, the stand-ins) while it runs.
     public static string Output(Action action)

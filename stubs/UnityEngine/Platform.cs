@@ -122,7 +122,6 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
-        volatile bool done;
         string body = "";
 
         readonly Task request;
@@ -137,12 +136,11 @@ namespace UnityEngine
                 if (r.IsSuccessStatusCode) body = await r.Content.ReadAsStringAsync();
             }
             catch { }
-            done = true;
         }
 
-        public string text => done ? body : "";
+        public string text => request.IsCompleted ? body : "";
         // While a request is pending, a frame lasts its real length.
-        public override bool keepWaiting => !request.Wait(TimeSpan.FromSeconds(PlayerLoop.frameLength)) || !done;
+        public override bool keepWaiting => !request.Wait(TimeSpan.FromSeconds(PlayerLoop.frameLength));
     }
 
     // Audio: no sound device; a source plays a clip for the clip's length in scaled game time.

@@ -1,7 +1,6 @@
 // Stands in for Unity's UI (UnityEngine.UI), its events (UnityEngine.Events) and the event system's pointer types (UnityEngine.EventSystems).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.Events;
@@ -61,20 +60,18 @@ namespace UnityEngine.Events
         {
             var methods = c.target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == c.methodName).ToArray();
             var a = c.hasArgument ? new[] { c.argument } : args;
-            var method = methods.FirstOrDefault(m => Fits(m, a, false)) ?? methods.FirstOrDefault(m => Fits(m, a, c.hasArgument));
+            var method = methods.FirstOrDefault(m => Fits(m, a));
             if (method == null && !c.hasArgument)
             {
                 a = new object[0];
-                method = methods.FirstOrDefault(m => Fits(m, a, false));
+                method = methods.FirstOrDefault(m => Fits(m, a));
             }
             if (method == null)
                 throw new MissingMethodException(c.target.GetType().Name, c.methodName);
-            if (!Fits(method, a, false))
-                a = new[] { Convert.ChangeType(a[0], method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
             method.Invoke(c.target, a);
         }
 
-        static bool Fits(MethodInfo m, object[] a, bool convert)
+        static bool Fits(MethodInfo m, object[] a)
         {
             var p = m.GetParameters();
             if (p.Length != a.Length)
@@ -82,7 +79,7 @@ namespace UnityEngine.Events
             if (p.Length == 0)
                 return true;
             var t = p[0].ParameterType;
-            return a[0] == null ? !t.IsValueType : t.IsInstanceOfType(a[0]) || convert && t.IsPrimitive && a[0].GetType().IsPrimitive;
+            return a[0] == null ? !t.IsValueType : t.IsInstanceOfType(a[0]);
         }
     }
 
