@@ -25,7 +25,7 @@ public class AIController : MonoBehaviour
         rb.position = rbPosition;
         var magnitude = rb.velocity.magnitude;
         rb.velocity = rb.transform.forward * magnitude;
-        float multiplier = 1 - Mathf.Clamp((Mathf.Abs((angle + 360) % 360 - (rb.rotation.eulerAngles.y + 360) % 360) - 10) / 45, 0, 0.5f);
+        float multiplier = 1 - Mathf.Clamp((Mathf.Abs(Mathf.DeltaAngle(angle, rb.rotation.eulerAngles.y)) - 10) / 45, 0, 0.5f);
         rb.AddForce(rb.rotation * Vector3.forward * GameManager.instance.testManager.playerSpeed * multiplier, ForceMode.VelocityChange);
     }
 

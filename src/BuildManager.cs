@@ -196,6 +196,7 @@ public class BuildManager : MonoBehaviour {
                 InputField repCountInput = input.GetComponentsInChildren<InputField>()[1];
                 if (string.IsNullOrEmpty(repCountInput.text)) repCountInput.text = "1";
             }
+            csvWWW.Dispose();
         }
         ShowFirebaseText();
     }
@@ -364,6 +365,7 @@ public class BuildManager : MonoBehaviour {
         int value = 16;
         if(string.IsNullOrEmpty(input.text) || input.text.Contains("-")) input.text = string.Empty;
         else if(!int.TryParse(input.text, out value)) {
+            value = 16;
             input.text = string.Empty;
         }
 

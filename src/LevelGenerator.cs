@@ -193,6 +193,7 @@ public class LevelGenerator : MonoBehaviour
 
                             case 2:
                                 obj.GetComponent<Rigidbody>().isKinematic = true;
+                                objects.Add(obj);
                                 break;
 
                             default:

@@ -61,7 +61,7 @@ public class Packer : MonoBehaviour
 	/// <summary>
 	/// Marks n as holding the block at its own corner and hangs the leftover space under it.
 	/// Example: a free 4x4 node at (0,0) taking a 1x2 block gets topNode (0,2) sized 4x2 and
-	/// rightNode (1,0) sized 3x4.
+	/// rightNode (1,0) sized 3x2.
 	/// </summary>
 	public Node SplitNode(Node n, int w, int h)
 	{
@@ -78,7 +78,7 @@ public class Packer : MonoBehaviour
 			pos_x = n.pos_x + w,
 			pos_z = n.pos_z,
 			width = n.width - w,
-			height = n.height
+			height = h
 		};
 
 		return n;

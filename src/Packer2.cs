@@ -59,7 +59,7 @@ public class Packer2 : MonoBehaviour
 
 	/// <summary>
 	/// Example: a free 3x3 node at (0,0) taking a 2x1 block leaves bottomNode at (0,1) sized 3x2
-	/// and rightNode at (2,0) sized 1x3.
+	/// and rightNode at (2,0) sized 1x1.
 	/// </summary>
 	public Node SplitNode(Node n, int w, int h)
 	{
@@ -77,7 +77,7 @@ public class Packer2 : MonoBehaviour
 			pos_x = n.pos_x + w,
 			pos_z = n.pos_z,
 			width = n.width - w,
-			height = n.height
+			height = h
 		};
 
 		return n;

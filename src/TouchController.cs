@@ -46,7 +46,7 @@ public class TouchController : MonoBehaviour
             float speed = rb.velocity.magnitude;
             rb.velocity = rb.transform.forward * speed;
 
-            float speedMultiplier = (Mathf.Abs((touchAngle + 360) % 360 - (rb.rotation.eulerAngles.y + 360) % 360) - 10) / 45;
+            float speedMultiplier = (Mathf.Abs(Mathf.DeltaAngle(touchAngle, rb.rotation.eulerAngles.y)) - 10) / 45;
             float speedFactor = 1 - Mathf.Clamp(speedMultiplier, 0f, 0.5f);
 
             // Move ball

@@ -70,7 +70,7 @@ public class GameplayTests
     public void LevelIsPackedSpreadAndPopulatedWithAgentsOnTheFloor()
     {
         Harness.Load("Game");
-        Assert.Equal((89, 10, 9), (L.objects.Count, L.holes.Count, L.agentControllers.Count));
+        Assert.Equal((90, 10, 9), (L.objects.Count, L.holes.Count, L.agentControllers.Count));
         foreach (var a in L.agentControllers)
         {
             Assert.True(Physics.Raycast(new Ray(a.transform.position + Vector3.up * 0.1f, Vector3.down), out var hit));
@@ -132,11 +132,26 @@ public class GameplayTests
         Assert.Equal((Vector3.zero, Quaternion.identity), (rb.velocity, rb.rotation));
         Harness.Click("btn_start");
         foreach (Transform t in L.transform) t.gameObject.SetActive(false);
+        foreach (var b in L.agentControllers.Skip(1)) b.gameObject.SetActive(false);
         var start = P.transform.position;
         Drag();
         Assert.InRange(rb.rotation.eulerAngles.y, 60, 91);
         Assert.True(rb.velocity.x > 1 && rb.velocity.x > 2 * Mathf.Abs(rb.velocity.z));
         Assert.True(P.transform.position.x - start.x > 0.5f);
+        // Dragging straight up, a heading 10 degrees left of north rolls as fast as one 10 degrees right of it.
+        float Speed(float heading)
+        {
+            typeof(TouchController).GetField("touchPivot", Any).SetValue(P.touchController, 0.5f * Vector2.one);
+            rb.position = start;
+            rb.rotation = Quaternion.Euler(0, heading, 0);
+            rb.velocity = Vector3.zero;
+            Input.SetTouch(true, new Vector3(540, 1300));
+            PlayerLoop.Run(0.5f);
+            Input.SetTouch(false, Vector3.zero);
+            Steps(1);
+            return rb.velocity.magnitude;
+        }
+        Assert.InRange(Speed(-10) / Speed(10), 0.9f, 1.1f);
         P.touchController.inHole = true;
         rb.velocity = Vector3.zero;
         var turned = rb.rotation;

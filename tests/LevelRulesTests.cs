@@ -58,11 +58,13 @@ public class LevelRulesTests
         Assert.Equal(new Vector2Int(4, 4), packer.Fit(down));
         Assert.Equal((0f, 2f), (down[1].position.pos_x, down[1].position.pos_z));
 
-        foreach (var blocks in new[] { Blocks(4, 4, 4, 2, 2, 1, 2, 1), Blocks(Pack(-1).SelectMany(b => new[] { b.width, b.height }).ToArray()) })
+        foreach (var blocks in new[] { Blocks(4, 4, 4, 2, 2, 1, 2, 1), Blocks(6, 6, 6, 2, 2, 2, 4, 4, 6, 2), Blocks(Pack(-1).SelectMany(b => new[] { b.width, b.height }).ToArray()) })
         {
             var blocks2 = blocks.Select(b => new Packer2.Block { width = b.width, height = b.height }).ToList();
             Assert.Equal(packer.Fit(blocks), Harness.Find<Packer2>("PlatformConfig").Fit(blocks2));
             Assert.Equal(blocks.Select(b => (b.position.pos_x, b.position.pos_z)), blocks2.Select(b => (b.position.pos_x, b.position.pos_z)));
+            Assert.DoesNotContain(blocks, a => blocks.Any(b => a != b && a.position.pos_x < b.position.pos_x + b.width && b.position.pos_x < a.position.pos_x + a.width
+                && a.position.pos_z < b.position.pos_z + b.height && b.position.pos_z < a.position.pos_z + a.height));
         }
     }
 
@@ -85,8 +87,10 @@ public class LevelRulesTests
         Assert.Equal((15, 8), (level.objects.Count, Small(1 / 3f)));
         int statics = Static();
         Section("036");
-        Assert.Equal((5, statics + 1), (level.objects.Count, Static()));
+        Assert.Equal((6, statics + 1), (level.objects.Count, Static()));
         Section("059");
+        PlayerLoop.Step();
+        Assert.Equal(0, Static());
         Assert.Equal((5, 1), (level.objects.Count, level.holes.Count));
         Assert.True(level.holes[0].CompareTag("Hole"));
         Assert.Equal(new Vector3(2.62f, 1.3f, 1.3f), level.holes[0].GetComponentInChildren<HoleTrigger>().transform.localScale);

@@ -187,6 +187,11 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)System.Math.Round(f);
         public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8);
         public static float Repeat(float t, float length) => Clamp(t - (float)System.Math.Floor(t / length) * length, 0, length);
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360);
+            return delta > 180 ? delta - 360 : delta;
+        }
     }
 
     public struct Color

@@ -119,7 +119,7 @@ namespace UnityEngine
     }
 
     // WWW: a real HTTP GET on a background task; text stays empty when the request fails.
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
         string body = "";
@@ -139,6 +139,8 @@ namespace UnityEngine
         }
 
         public string text => request.IsCompleted ? body : "";
+        // The response is released as soon as it is read; nothing else is held.
+        public void Dispose() { }
         // While a request is pending, a frame lasts its real length.
         public override bool keepWaiting => !request.Wait(TimeSpan.FromSeconds(PlayerLoop.frameLength));
     }
