@@ -119,11 +119,11 @@ public class GameplayTests
     {
         Harness.Load("Game");
         var rb = P.GetComponent<Rigidbody>();
-        void Drag()
+        void Drag(float x = 740, float y = 960)
         {
             Input.SetTouch(true, new Vector3(540, 960));
             Steps(3);
-            Input.SetTouch(true, new Vector3(740, 960));
+            Input.SetTouch(true, new Vector3(x, y));
             PlayerLoop.Run(0.5f);
             Input.SetTouch(false, Vector3.zero);
             Steps(1);
@@ -145,10 +145,7 @@ public class GameplayTests
             rb.position = start;
             rb.rotation = Quaternion.Euler(0, heading, 0);
             rb.velocity = Vector3.zero;
-            Input.SetTouch(true, new Vector3(540, 1300));
-            PlayerLoop.Run(0.5f);
-            Input.SetTouch(false, Vector3.zero);
-            Steps(1);
+            Drag(540, 1300);
             return rb.velocity.magnitude;
         }
         Assert.InRange(Speed(-10) / Speed(10), 0.9f, 1.1f);
