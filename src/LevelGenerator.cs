@@ -310,7 +310,7 @@ public class LevelGenerator : MonoBehaviour
             case "U": return 9;
             case "W": return 10;
             case "X": return 11;
-            case "Z": return MARGIN;
+            case "Z": return 12;
             case "E": return 14;
             default: return 0;
         }
